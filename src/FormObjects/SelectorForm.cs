@@ -79,11 +79,11 @@ namespace OneNote2007Output.FormObjects
             // The order of these adds fixes image indexes 0 to 4, so reordering them changes which
             // icon each index shows. Image.FromFile throws if any of these files is missing from
             // the package directory.
-            il.Images.Add(Image.FromFile(this._packagePath + "\\OpenNoteBook.ico"));
-            il.Images.Add(Image.FromFile(this._packagePath + "\\NoteBook.ico"));
-            il.Images.Add(Image.FromFile(this._packagePath + "\\SectionGroup.ico"));
-            il.Images.Add(Image.FromFile(this._packagePath + "\\Section.ico"));
-            il.Images.Add(Image.FromFile(this._packagePath + "\\Page.ico"));
+            il.Images.Add(Image.FromFile(System.IO.Path.Combine(this._packagePath, "OpenNoteBook.ico")));
+            il.Images.Add(Image.FromFile(System.IO.Path.Combine(this._packagePath, "NoteBook.ico")));
+            il.Images.Add(Image.FromFile(System.IO.Path.Combine(this._packagePath, "SectionGroup.ico")));
+            il.Images.Add(Image.FromFile(System.IO.Path.Combine(this._packagePath, "Section.ico")));
+            il.Images.Add(Image.FromFile(System.IO.Path.Combine(this._packagePath, "Page.ico")));
             treeView1.ImageList = il;
 
             foreach (NoteBook n in _notebooks.Notebooks)

@@ -1,0 +1,20 @@
+namespace OneNote2007Output
+{
+    using System;
+    using System.IO;
+    using SNAGITLib;
+
+    public partial class COneNote2007Output
+    {
+        /// <summary>
+        /// Saves the host's current capture to a new temporary PNG file and returns its path; the
+        /// caller deletes the file after the insert.
+        /// </summary>
+        private string SaveScreenCapture()
+        {
+            string ImagePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".png");
+            m_pSnagIt.SelectedDocument.SaveToFile(ImagePath, snagImageFileType.siftPNG, null);
+            return ImagePath;
+        }
+    }
+}
