@@ -92,7 +92,7 @@ public class DialogTests
             s.Send(o => o.SelectOutputMenuItem("2"));
 
             Assert.Equal(new[] { "Section Does Not Exist" }, s.Seen);
-            Assert.Empty(s.Notebooks.Descendants(one + "Page").Where(p => (string)p.Attribute("name") == "Orphan"));
+            Assert.DoesNotContain(s.Notebooks.Descendants(one + "Page"), p => (string)p.Attribute("name") == "Orphan");
         }
     }
 
