@@ -6,6 +6,9 @@ namespace OneNote2007Output
 
     public partial class COneNote2007Output
     {
+        // The last capture file saved, which the catch in SelectOutputMenuItem deletes.
+        private string m_capturePath = null;
+
         /// <summary>
         /// Saves the host's current capture to a new temporary PNG file and returns its path; the
         /// caller deletes the file after the insert.
@@ -14,6 +17,7 @@ namespace OneNote2007Output
         {
             string ImagePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".png");
             m_pSnagIt.SelectedDocument.SaveToFile(ImagePath, snagImageFileType.siftPNG, null);
+            m_capturePath = ImagePath;
             return ImagePath;
         }
     }

@@ -103,7 +103,7 @@ namespace OneNote2007Output
                     // Save Current Image to disk
                     string ImagePath;
                     // The capture is written to a file only for the duration of the insert; each
-                    // branch deletes it afterwards, but an exception skips that delete.
+                    // branch deletes it afterwards, or the catch below does when an exception skips that.
                     ImagePath = this.SaveScreenCapture();
                     test.InsertImageAtCursor(ImagePath);
                     dest = test.PageInsertedOn;
@@ -244,6 +244,8 @@ namespace OneNote2007Output
             }
             catch (Exception e)
             {
+                if (m_capturePath != null)
+                    File.Delete(m_capturePath);
                 // Only the last eight characters of the message are used, lowercased, to match the
                 // HRESULT digits; a message shorter than eight characters makes Substring throw
                 // inside the catch, and that exception escapes this method.

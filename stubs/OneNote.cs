@@ -150,7 +150,8 @@ namespace Microsoft.Office.Interop.OneNote
             }
             page.ReplaceNodes(changes.Elements());
 
-            // Images are stored as data, with a size and a position, as OneNote keeps them.
+            // Images are stored as data with a size, and those on the page itself with a position, as
+            // OneNote keeps them.
             foreach (XElement image in page.Descendants(one + "Image"))
             {
                 XElement file = image.Element(one + "File");
@@ -170,11 +171,9 @@ namespace Microsoft.Office.Interop.OneNote
                         image.AddFirst(new XElement(one + "Size", new XAttribute("width", picture.Width), new XAttribute("height", picture.Height)));
                     }
                 }
-                if (image.Element(one + "Position") == null)
+                if (image.Element(one + "Position") == null && image.Parent == page)
                 {
-                    XElement outline = image.Ancestors(one + "Outline").FirstOrDefault();
-                    image.AddFirst(outline != null && outline.Element(one + "Position") != null ? outline.Element(one + "Position")
-                        : new XElement(one + "Position", new XAttribute("x", 36), new XAttribute("y", 86)));
+                    image.AddFirst(new XElement(one + "Position", new XAttribute("x", 36), new XAttribute("y", 86)));
                 }
             }
             foreach (XElement element in page.Descendants().Where(e => e.Name == one + "Outline" || e.Name == one + "OE" || e.Name == one + "Image"))

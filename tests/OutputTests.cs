@@ -1,5 +1,8 @@
+using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using Xunit;
 using static Session;
@@ -77,6 +80,69 @@ public class OutputTests
             Assert.True(HoldsCapture(page.Elements().Last()));
             Assert.Equal(4, page.Descendants(one + "OE").Count());
             Assert.Equal(new[] { "Capture successfully sent to Weekly review" }, s.Seen);
+        }
+    }
+
+    [Fact]
+    public void Insert_at_a_selected_image_places_the_capture_at_its_position_in_a_comma_locale()
+    {
+        using (Session s = new Session())
+        {
+            XDocument notebooks = s.Notebooks;
+            notebooks.Descendants().Attributes("selected").Remove();
+            notebooks.Descendants(one + "Page").Single(p => (string)p.Attribute("name") == "Weekly review")
+                .Add(new XElement(one + "Image", new XAttribute("selected", "all"),
+                    new XElement(one + "Position", new XAttribute("x", "36.5"), new XAttribute("y", "120.25")),
+                    new XElement(one + "Size", new XAttribute("width", "10.0"), new XAttribute("height", "10.0"))));
+            notebooks.Save(s.Store);
+
+            InGerman(() => s.Send(o => o.SelectOutputMenuItem("0")));
+
+            Assert.Equal(new[] { "Capture successfully sent to Weekly review" }, s.Seen);
+            XElement image = s.Named("Page", "Weekly review").Elements(one + "Image").Last();
+            Assert.True(HoldsCapture(image));
+            Assert.Equal("36.5 120.25", (string)image.Element(one + "Position").Attribute("x") + " " + (string)image.Element(one + "Position").Attribute("y"));
+        }
+    }
+
+    [Fact]
+    public void Insert_at_cursor_fits_a_new_outline_against_the_others_in_a_comma_locale()
+    {
+        using (Session s = new Session())
+        {
+            // The cursor's outline is new (75 by 15) and holds an image, which has a Size but no
+            // Position; the other outline is left of and below it.
+            XDocument notebooks = s.Notebooks;
+            XElement[] outlines = notebooks.Descendants(one + "Outline").Take(2).ToArray();
+            outlines[0].Element(one + "Size").SetAttributeValue("width", "75.0");
+            outlines[0].Element(one + "Size").SetAttributeValue("height", "15.0");
+            outlines[0].Element(one + "OEChildren").AddFirst(new XElement(one + "OE", new XElement(one + "Image",
+                new XElement(one + "Size", new XAttribute("width", "10.0"), new XAttribute("height", "10.0")))));
+            outlines[1].Element(one + "Position").SetAttributeValue("x", "20.0");
+            outlines[1].Element(one + "Position").SetAttributeValue("y", "100.0");
+            notebooks.Save(s.Store);
+
+            InGerman(() => s.Send(o => o.SelectOutputMenuItem("0")));
+
+            // The 40 by 30 capture at (36, 86) would reach 14 into the other outline, so its
+            // height is cut to 14 and its width to 18.
+            XElement size = s.Named("Page", "Weekly review").Element(one + "Outline").Element(one + "Size");
+            Assert.Equal("18 14", (string)size.Attribute("width") + " " + (string)size.Attribute("height"));
+            Assert.Equal(new[] { "Capture successfully sent to Weekly review" }, s.Seen);
+        }
+    }
+
+    private static void InGerman(Action action)
+    {
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
         }
     }
 

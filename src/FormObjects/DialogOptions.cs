@@ -154,6 +154,7 @@ namespace OneNote2007Output.FormObjects
 			
 			OneNoteSettings.WriteXmlSettings();
 
+			DialogResult = DialogResult.OK;
 			Close();
 		}
 

@@ -182,9 +182,10 @@ namespace OneNote2007Output.FormObjects
             // Counts true insert-mode elements; a file with two of them set, for example
             // InsertAtCursor and PromptForPage, gives count 2 and is rejected.
             ushort count = 0;
+            XmlTextReader reader = null;
             try
             {
-                XmlTextReader reader = new XmlTextReader(_preferenceDirectory + _file);
+                reader = new XmlTextReader(_preferenceDirectory + _file);
                 // With no resolver, a DTD or external entity in the file is not fetched.
                 reader.XmlResolver = null;
 
@@ -261,22 +262,23 @@ namespace OneNote2007Output.FormObjects
                         }
                     }
                 }
-                // An exception skips Close, so the file handle stays open until the reader is
-                // collected.
                 reader.Close();
             }
             catch (Exception e)
             {
+                // Closed here too, so that the defaults can be written over a malformed file.
+                if (reader != null)
+                    reader.Close();
                 MessageBox.Show(e.Message);
                 return false;
             }
-            // On zero or several true modes this falls back to insert-at-cursor, but
-            // _InsertInNewPage is not cleared, so it keeps whatever the file set.
+            // On zero or several true modes this falls back to insert-at-cursor alone.
             if (count != 1)
             {
                 _InsertAtCursor = true;
                 _InsertInUnfiled = false;
                 _PromptForPage = false;
+                _InsertInNewPage = false;
                 return false;
             }
             return true;

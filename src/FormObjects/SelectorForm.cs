@@ -156,7 +156,7 @@ namespace OneNote2007Output.FormObjects
             {
                 if (_selectPage)
                 {
-                    if (((TreeObject)this.treeView1.SelectedNode).ObjectType == "page")
+                    if (this.treeView1.SelectedNode != null && ((TreeObject)this.treeView1.SelectedNode).ObjectType == "page")
                     {
                         _pageName = ((Page)((TreeObject)this.treeView1.SelectedNode).Item).Name;
                         if (((Page)((TreeObject)this.treeView1.SelectedNode).Item).addPictureAtEnd(this._picturePath) == false)
@@ -180,7 +180,7 @@ namespace OneNote2007Output.FormObjects
                 else
                 {
                     
-                    if (((TreeObject)this.treeView1.SelectedNode).ObjectType == "section")
+                    if (this.treeView1.SelectedNode != null && ((TreeObject)this.treeView1.SelectedNode).ObjectType == "section")
                     {
                         _sectionName = ((TreeObject)this.treeView1.SelectedNode).NodeText;
                         _sectionId = ((Section)((TreeObject)this.treeView1.SelectedNode).Item).ID;

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Security;
 using Microsoft.Office.Interop.OneNote;
@@ -216,8 +217,8 @@ namespace OneNote2007Output.OneNoteAPI
                     if (tempNodeList[0].ChildNodes[i].LocalName == "Position")
                     {
                         return addPictureAtLocation(FileLocation,
-                            float.Parse(tempNodeList[0].ChildNodes[i].Attributes["x"].Value),
-                            float.Parse(tempNodeList[0].ChildNodes[i].Attributes["y"].Value));
+                            float.Parse(tempNodeList[0].ChildNodes[i].Attributes["x"].Value, CultureInfo.InvariantCulture),
+                            float.Parse(tempNodeList[0].ChildNodes[i].Attributes["y"].Value, CultureInfo.InvariantCulture));
                     }
                 }
             }
@@ -238,8 +239,8 @@ namespace OneNote2007Output.OneNoteAPI
                 // of 200.
                 double ratio = (double)imgcx / imgcy;
                 tempBitmap.Dispose();
-                XmlNodeList tempNodePosition = tempXmlPage.SelectNodes("//one:Position", ns);
-                XmlNodeList tempNodeSize = tempXmlPage.SelectNodes("//one:Size", ns);
+                XmlNodeList tempNodePosition = tempXmlPage.SelectNodes("//one:Position[../one:Size]", ns);
+                XmlNodeList tempNodeSize = tempXmlPage.SelectNodes("//one:Size[../one:Position]", ns);
                 // The last partially selected outline is taken as the one holding the cursor; its
                 // Position and Size become x, y, oldcx and oldcy.
                 XmlNodeList tempNodeStandardOE = tempXmlPage.SelectNodes("//one:Outline[@selected=\"partial\"]", ns);
@@ -248,14 +249,14 @@ namespace OneNote2007Output.OneNoteAPI
                 {
                     if (node.LocalName == "Position")
                     {
-                        x = (int)Convert.ToDouble(((XmlElement)node).GetAttribute("x"));
-                        y = (int)Convert.ToDouble(((XmlElement)node).GetAttribute("y"));
+                        x = (int)Convert.ToDouble(((XmlElement)node).GetAttribute("x"), CultureInfo.InvariantCulture);
+                        y = (int)Convert.ToDouble(((XmlElement)node).GetAttribute("y"), CultureInfo.InvariantCulture);
 
                     }
                     if (node.LocalName == "Size")
                     {
-                        oldcx = (int)Convert.ToDouble(((XmlElement)node).GetAttribute("width"));
-                        oldcy = (int)Convert.ToDouble(((XmlElement)node).GetAttribute("height"));
+                        oldcx = (int)Convert.ToDouble(((XmlElement)node).GetAttribute("width"), CultureInfo.InvariantCulture);
+                        oldcy = (int)Convert.ToDouble(((XmlElement)node).GetAttribute("height"), CultureInfo.InvariantCulture);
                     }
 
                 }
@@ -265,14 +266,14 @@ namespace OneNote2007Output.OneNoteAPI
                 {
                     imgcx = 640 - x;               
                 }
-                // Positions and Sizes are paired by index, which assumes every Position on the
-                // page is followed by a matching Size in document order.
+                // Positions and Sizes are paired by index; only elements holding both are taken, so
+                // an image in an outline, which has a Size but no Position, does not shift the pairs.
                 for(int i = 0; i<tempNodePosition.Count ; i++)
                 {
-                    int tempx = (int) Convert.ToDouble(((XmlElement)tempNodePosition[i]).GetAttribute("x"));
-                    int tempy = (int) Convert.ToDouble(((XmlElement)tempNodePosition[i]).GetAttribute("y"));
-                    int tempcy = (int)Convert.ToDouble(((XmlElement)tempNodeSize[i]).GetAttribute("height"));
-                    int tempcx = (int)Convert.ToDouble(((XmlElement)tempNodeSize[i]).GetAttribute("width"));
+                    int tempx = (int) Convert.ToDouble(((XmlElement)tempNodePosition[i]).GetAttribute("x"), CultureInfo.InvariantCulture);
+                    int tempy = (int) Convert.ToDouble(((XmlElement)tempNodePosition[i]).GetAttribute("y"), CultureInfo.InvariantCulture);
+                    int tempcy = (int)Convert.ToDouble(((XmlElement)tempNodeSize[i]).GetAttribute("height"), CultureInfo.InvariantCulture);
+                    int tempcx = (int)Convert.ToDouble(((XmlElement)tempNodeSize[i]).GetAttribute("width"), CultureInfo.InvariantCulture);
 
                     // For each other element that the image would overlap down and to the right,
                     // it is shrunk along the axis with the smaller overlap, cutting width, or
@@ -409,9 +410,8 @@ namespace OneNote2007Output.OneNoteAPI
             XmlNode tempNewPage = tempXmlPage.Clone();
             tempNewPage = tempXmlPage.SelectSingleNode("/one:Page", ns);
 
-            // x and y are turned into text with the current culture, so in a locale using a comma
-            // decimal separator the attribute is written with a comma.
-            string newContent = "<one:Image><one:Position x=\"" + x + "\" y=\"" + y + "\" />";
+            // x and y are written in the invariant culture, with a dot, as the page XML holds them.
+            string newContent = "<one:Image><one:Position x=\"" + x.ToString(CultureInfo.InvariantCulture) + "\" y=\"" + y.ToString(CultureInfo.InvariantCulture) + "\" />";
             newContent = newContent + "<one:File path=\"" + SecurityElement.Escape(FileLocation) + "\" />";
 
             if (size.Valid)
