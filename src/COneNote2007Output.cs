@@ -99,31 +99,31 @@ namespace OneNote2007Output
                 if (id == "0") // To OneNote Cursor
                 {
                     success = true;
-                    API test = new API();
+                    API api = new API();
                     // Save Current Image to disk
                     string ImagePath;
                     // The capture is written to a file only for the duration of the insert; each
                     // branch deletes it afterwards, or the catch below does when an exception skips that.
                     ImagePath = this.SaveScreenCapture();
-                    test.InsertImageAtCursor(ImagePath);
-                    dest = test.PageInsertedOn;
+                    api.InsertImageAtCursor(ImagePath);
+                    dest = api.PageInsertedOn;
                     File.Delete(ImagePath);
                 }
                 else if (id == "1") // To Unfiled OneNote Notes
                 {
                     success = true;
-                    API test = new API();
+                    API api = new API();
                     // Save Current Image to disk
                     string ImagePath;
                     ImagePath = this.SaveScreenCapture();
                     // A false return is reported here rather than thrown, so the catch block never
                     // sees this failure.
-                    if (test.addImageInUnfNotes(ImagePath) == false)
+                    if (api.addImageInUnfNotes(ImagePath) == false)
                     {
                         success = false;
                         MessageBox.Show("The OneNote 2007 accessory could not insert the selected image.", "Error Inserting Image");
                     }
-                    dest = test.PageInsertedOn;
+                    dest = api.PageInsertedOn;
                     File.Delete(ImagePath);
                 }
                 else if (id == "2") // To New Page
@@ -137,7 +137,7 @@ namespace OneNote2007Output
                     {
                         // Insert Into currently selected section
                         success = true;
-                        API test = new API();
+                        API api = new API();
                         // Save Current Image to disk
                         string ImagePath;
                         ImagePath = this.SaveScreenCapture();
@@ -159,7 +159,7 @@ namespace OneNote2007Output
                                 // SectionId comes from the settings file; when getSection cannot
                                 // find it the user gets the generic insert error rather than a
                                 // section-specific one.
-                                if (test.notebooks.getSection(ref SectionToUse, OneNoteSettings.SectionId) == true)
+                                if (api.notebooks.getSection(ref SectionToUse, OneNoteSettings.SectionId) == true)
                                 {
                                     if (SectionToUse.addImageOnNewPage(GetPageTitle.PageName, ImagePath) == false)
                                     {
@@ -186,13 +186,13 @@ namespace OneNote2007Output
                     else
                     {
                         success = true;
-                        API test = new API();
+                        API api = new API();
                         // Save Current Image to disk
                         string ImagePath;
                         ImagePath = this.SaveScreenCapture();
                         // The two trailing flags are the only difference from the existing-page
                         // selector below, which passes true first.
-                        SelectorForm dlg = new SelectorForm(test.notebooks, ImagePath, m_dirPackage, false, false);
+                        SelectorForm dlg = new SelectorForm(api.notebooks, ImagePath, m_dirPackage, false, false);
                         IntPtr InHandle = (m_pSnagIt == null ? (IntPtr)0 : (IntPtr)m_pSnagIt.TopLevelHWnd);
                         Win32HWndWrapper wrapper = new Win32HWndWrapper(InHandle);
                         if (dlg.ShowDialog(wrapper) != DialogResult.OK)
@@ -209,12 +209,12 @@ namespace OneNote2007Output
                 else if (id == "3") // To OneNote Pages
                 {
                     success = true;
-                    API test = new API();
+                    API api = new API();
                     // Save Current Image to disk
                     string ImagePath;
                     ImagePath = this.SaveScreenCapture();
                     // Same selector as the new-page path but with the first flag set to true.
-                    SelectorForm dlg = new SelectorForm(test.notebooks, ImagePath, m_dirPackage, true, false);
+                    SelectorForm dlg = new SelectorForm(api.notebooks, ImagePath, m_dirPackage, true, false);
                     IntPtr InHandle = (m_pSnagIt == null ? (IntPtr)0 : (IntPtr)m_pSnagIt.TopLevelHWnd);
                     Win32HWndWrapper wrapper = new Win32HWndWrapper(InHandle);
                     if (dlg.ShowDialog(wrapper) != DialogResult.OK)

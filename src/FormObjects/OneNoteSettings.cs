@@ -107,12 +107,12 @@ namespace OneNote2007Output.FormObjects
         /// </summary>
         public static void ReadXmlSettings()
         {
-            bool erased = false;
+            bool valid = false;
             if (Directory.Exists(_preferenceDirectory) && File.Exists(_preferenceDirectory + _file))
             {
-                erased = Read();
+                valid = Read();
             }
-            if (!erased)
+            if (!valid)
             {
                 WriteXmlSettings();
             }

@@ -60,7 +60,7 @@ namespace OneNote2007Output.FormObjects
             }
         }
 
-        private void PageSelectorForm_Load(Object sender, EventArgs e)
+        private void SelectorForm_Load(Object sender, EventArgs e)
         {
             // Together these two checks show the checkbox only when neither pages are listed nor
             // only a section is returned, since saving a default section makes sense only when
@@ -417,7 +417,7 @@ namespace OneNote2007Output.FormObjects
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "OneNote 2007 Selection";
-            this.Load += new System.EventHandler(this.PageSelectorForm_Load);
+            this.Load += new System.EventHandler(this.SelectorForm_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
 

@@ -345,13 +345,13 @@ namespace OneNote2007Output.OneNoteAPI
                             // removed so that the string matches the same text inside the
                             // grandparent's InnerXml for the Replace below.
                             OEChildrenXml = OEChildrenXml.Replace(" xmlns:one=\"http://schemas.microsoft.com/office/onenote/2007/onenote\"", "");
-                            string newOEChIldrenXml;
-                            newOEChIldrenXml = OEChildrenXml + tempInsert;
+                            string newOEChildrenXml;
+                            newOEChildrenXml = OEChildrenXml + tempInsert;
 
                             // Replace works on the text, so every identical copy of the OEChildren
                             // markup in the grandparent gets the insert, not only the selected
                             // one.
-                            parentXml = parentXml.Replace(OEChildrenXml, newOEChIldrenXml);
+                            parentXml = parentXml.Replace(OEChildrenXml, newOEChildrenXml);
                             tempNodeList[0].ParentNode.ParentNode.InnerXml = parentXml;
                         }//END - Replace Parent OE element
 

@@ -171,10 +171,10 @@ namespace OneNote2007Output.OneNoteAPI
         /// </summary>
         public bool addImageOnNewPage(string PageName, string FileLocation)
         {
-            string pageXml;
+            string pageId;
             // The out value is the new page's ID, which is used both as the Page ID attribute and
             // for the later reads.
-            _oneNoteXmlAPI.CreateNewPage(_id, out pageXml, NewPageStyle.npsDefault);
+            _oneNoteXmlAPI.CreateNewPage(_id, out pageId, NewPageStyle.npsDefault);
 
             XmlDocument tempXmlPage = new XmlDocument();
             tempXmlPage.LoadXml(_xml);
@@ -182,36 +182,36 @@ namespace OneNote2007Output.OneNoteAPI
             XmlNamespaceManager ns = new XmlNamespaceManager(tempXmlPage.NameTable);
             ns.AddNamespace("one", "http://schemas.microsoft.com/office/onenote/2007/onenote");
 
-            String newSectionGroup = "";
+            String newPage = "";
 
             
-            newSectionGroup = newSectionGroup + "<one:Page name=\"" + SecurityElement.Escape(PageName) + "\" ID=\"" + pageXml + "\">";
+            newPage = newPage + "<one:Page name=\"" + SecurityElement.Escape(PageName) + "\" ID=\"" + pageId + "\">";
             // The title goes into CDATA unescaped, so a name containing "]]>" would end the
             // section early and break the XML.
-            newSectionGroup = newSectionGroup + "<one:Title>" + 
+            newPage = newPage + "<one:Title>" + 
                                    "<one:OE>" +
                                         "<one:T><![CDATA["+ PageName +"]]></one:T>" +
                                    "</one:OE>" +    
                                "</one:Title>";
 
-            newSectionGroup = newSectionGroup + "<one:Image><one:File path=\"" + SecurityElement.Escape(FileLocation) + "\" />";
-            newSectionGroup = newSectionGroup + "</one:Image></one:Page>";
+            newPage = newPage + "<one:Image><one:File path=\"" + SecurityElement.Escape(FileLocation) + "\" />";
+            newPage = newPage + "</one:Image></one:Page>";
 
             // _xml is the section as read when this object was built, so the appended page sits
             // after pages known at that time.
-            tempXmlPage.ChildNodes[0].InnerXml = tempXmlPage.ChildNodes[0].InnerXml + newSectionGroup;
+            tempXmlPage.ChildNodes[0].InnerXml = tempXmlPage.ChildNodes[0].InnerXml + newPage;
 
             try
             {
                 _oneNoteXmlAPI.UpdateHierarchy(tempXmlPage.OuterXml);
                 string pageContentXml;
-                _oneNoteXmlAPI.GetPageContent(pageXml, out pageContentXml, PageInfo.piAll);
+                _oneNoteXmlAPI.GetPageContent(pageId, out pageContentXml, PageInfo.piAll);
 
                 tempXmlPage.LoadXml(pageContentXml);
                 XmlElement tempElement =
                     (XmlElement)tempXmlPage.SelectSingleNode("//one:Image",ns);
 
-                _oneNoteXmlAPI.NavigateTo(pageXml, tempElement.GetAttribute("objectID"), false);
+                _oneNoteXmlAPI.NavigateTo(pageId, tempElement.GetAttribute("objectID"), false);
             }
             catch (System.Exception)
             {
