@@ -387,7 +387,7 @@ namespace OneNote2007Output
             IntPtr InHandle = (m_pSnagIt == null ? (IntPtr)0 : (IntPtr)m_pSnagIt.TopLevelHWnd);
             // The options dialog gets the package directory for its resources; it reads and writes
             // settings through the static preference directory set on the line above.
-            DialogOptions dlgOptions = new DialogOptions(m_dirPackage, (IntPtr)InHandle);
+            DialogOptions dlgOptions = new DialogOptions(m_dirPackage, InHandle);
             dlgOptions.ShowOptionsDialog();
         }
         
@@ -432,11 +432,8 @@ namespace OneNote2007Output
         [ComVisible(true)]
         public void SetComponentCategoryPreferences(SnagItOutputPreferences prefs)
         {
-            String pkgDir      = ((IComponentCategoryPreferences)prefs).PackageDir;
-            String prefsDir    = ((IComponentCategoryPreferences)prefs).PreferencesDir;
-
-            m_dirPackage = pkgDir;
-            m_dirPrefs = prefsDir;
+            m_dirPackage = ((IComponentCategoryPreferences)prefs).PackageDir;
+            m_dirPrefs = ((IComponentCategoryPreferences)prefs).PreferencesDir;
         } // end SetComponentCategoryPreferences
     } // end COneNote2007Output
 }

@@ -157,11 +157,11 @@ namespace OneNote2007Output.FormObjects
                 writer.WriteEndElement();
 
                 writer.WriteStartElement("SectionName");
-                writer.WriteString(Convert.ToString(_SectionName));
+                writer.WriteString(_SectionName);
                 writer.WriteEndElement();
 
                 writer.WriteStartElement("SectionId");
-                writer.WriteString(Convert.ToString(_SectionId));
+                writer.WriteString(_SectionId);
                 writer.WriteEndElement();
 
                 writer.WriteEndElement();

@@ -202,7 +202,7 @@ namespace OneNote2007Output.FormObjects
                                 OneNoteSettings.SectionName = ((TreeObject)this.treeView1.SelectedNode).NodeText;
                                 // The default section is saved before the title prompt, so it is
                                 // kept even if that prompt is cancelled.
-                                OneNoteSettings.SectionId = ((Section)((TreeObject)this.treeView1.SelectedNode).Item).ID; ;
+                                OneNoteSettings.SectionId = ((Section)((TreeObject)this.treeView1.SelectedNode).Item).ID;
                                 OneNoteSettings.WriteXmlSettings();
                             }
                             PageTitle p = new PageTitle();

@@ -126,8 +126,7 @@ namespace OneNote2007Output.OneNoteAPI
                 XmlNamespaceManager ns = new XmlNamespaceManager(tempXmlPage.NameTable);
                 ns.AddNamespace("one", "http://schemas.microsoft.com/office/onenote/2007/onenote");
 
-                XmlNode tempNewPage = tempXmlPage.Clone();
-                tempNewPage = tempXmlPage.SelectSingleNode("/one:Page", ns);
+                XmlNode tempNewPage = tempXmlPage.SelectSingleNode("/one:Page", ns);
 
                 // The path is escaped because it is placed inside an XML attribute; a quote or
                 // ampersand in it would otherwise break the markup.
@@ -407,8 +406,7 @@ namespace OneNote2007Output.OneNoteAPI
             XmlNamespaceManager ns = new XmlNamespaceManager(tempXmlPage.NameTable);
             ns.AddNamespace("one", "http://schemas.microsoft.com/office/onenote/2007/onenote");
 
-            XmlNode tempNewPage = tempXmlPage.Clone();
-            tempNewPage = tempXmlPage.SelectSingleNode("/one:Page", ns);
+            XmlNode tempNewPage = tempXmlPage.SelectSingleNode("/one:Page", ns);
 
             // x and y are written in the invariant culture, with a dot, as the page XML holds them.
             string newContent = "<one:Image><one:Position x=\"" + x.ToString(CultureInfo.InvariantCulture) + "\" y=\"" + y.ToString(CultureInfo.InvariantCulture) + "\" />";
